@@ -11,6 +11,7 @@ using System.Runtime.InteropServices;
 using System.Collections.Generic;
 
 using Sony.Utilities.VPM.SPMCommon;
+using Sony.Utilities.VPM.SPMPanel;
 
 namespace Sony.Utilities.VPM.SPMDeviceWizard
 {
@@ -768,7 +769,7 @@ namespace Sony.Utilities.VPM.SPMDeviceWizard
             int labelTop = ScaleY(8);
             headerTitleBounds.Location = new Point(labelLeft, labelTop);
             int lableRight = headerGlyphBounds.Right + ScaleX(HEADER_TEXT_PADDING);
-            headerTitleBounds.Size = new Size(lableRight, titleTopOffset);
+            headerTitleBounds.Size = new Size(Width - lableRight, titleTopOffset);
             headerDescriptionBounds.Location = headerTitleBounds.Location;
             // The description starts 4 units below the title's measured height and runs to the
             // bottom of the header band.
