@@ -51,6 +51,10 @@ namespace Sony.Utilities.VPM.SPMPanel
       FIXEDSYS = 8
     }
 
+    public enum WINMSG : int {
+      WM_VSCROLL = 0x0115
+    }
+
     public enum DSA_NEWOBJ_CTX : int {
       NONE = 0,
       PRECOMMIT = 1,
@@ -142,6 +146,26 @@ namespace Sony.Utilities.VPM.SPMPanel
       /// NULL and NONE are the same value.
       /// </summary>
       NULL = 0
+    }
+
+    /// <summary>
+    /// An in-memory dialog template with no controls, menu, class or title. With DS.SETFONT the
+    /// point size ends it and the typeface name follows it directly, so it is packed on two-byte
+    /// boundaries as Windows lays it out.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 2)]
+    public struct DLGTEMPLATE {
+      internal DS style;
+      internal uint dwExtendedStyle;
+      internal ushort cdit;
+      internal short x;
+      internal short y;
+      internal short cx;
+      internal short cy;
+      internal ushort menu;
+      internal ushort windowClass;
+      internal ushort title;
+      internal short fontPointSize;
     }
 
     public struct DSA_NEWOBJ_DISPINFO {

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Collections;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
+using WM = Sony.Utilities.VPM.SPMPanel.Win32.WM;
 
 
 namespace Sony.Utilities.VPM.SPMPanel

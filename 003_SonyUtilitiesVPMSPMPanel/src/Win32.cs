@@ -265,6 +265,25 @@ namespace Sony.Utilities.VPM.SPMPanel
         }
 
         /// <summary>
+        /// Window messages that reach a dialog procedure or are sent to a control.
+        /// </summary>
+        public enum WM : uint
+        {
+            PAINT = 0x000F,
+            INITDIALOG = 0x0110,
+            NOTIFY = 0x004E,
+            LBUTTONDOWN = 0x0201
+        }
+
+        /// <summary>
+        /// Commands for HtmlHelp; HH_DISPLAY_TOPIC opens the file at its default topic.
+        /// </summary>
+        public enum HtmlHelpCommands : int
+        {
+            HH_DISPLAY_TOPIC = 0x0000
+        }
+
+        /// <summary>
         /// Shared by every ComboBoxEx: it picks which test OnGotFocus uses before scrolling the
         /// parent down.
         /// </summary>

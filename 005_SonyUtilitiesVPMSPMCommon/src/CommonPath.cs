@@ -13,9 +13,9 @@ namespace Sony.Utilities.VPM.SPMCommon
 
         public static string SPMDamPath { get { return Path.Combine(m_BaseDir, "SPMDam.dll"); } }
         public static string SPMSettingPath { get { return Path.Combine(m_BaseDir, "SPMSetting.xml"); } }
-        public static string SPMHelpPath { get { return Path.Combine(m_BaseDir, "SPMHelp.chm"); } }
-        public static string SPMDefaultHelpPath { get { return Path.Combine(m_BaseDir, "SPMDefaultHelp.chm"); } }
-        public static string SPMBatteryHelpPath { get { return Path.Combine(m_BaseDir, "SPMBatteryHelp.chm"); } }
-        public static string SPMDefaultBatteryHelpPath { get { return Path.Combine(m_BaseDir, "SPMDefaultBatteryHelp.chm"); } }
+        public static string SPMHelpPath { get { return Path.Combine(m_BaseDir, "SPMHelp.htm"); } }
+        public static string SPMDefaultHelpPath { get { return Path.Combine(m_BaseDir, "SPMDefaultHelp.htm"); } }
+        public static string SPMBatteryHelpPath { get { return Path.Combine(m_BaseDir, "SPMBatteryHelp.htm"); } }
+        public static string SPMDefaultBatteryHelpPath { get { return Path.Combine(m_BaseDir, "SPMDefaultBatteryHelp.htm"); } }
     }
 }

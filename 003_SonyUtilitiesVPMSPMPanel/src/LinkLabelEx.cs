@@ -1,0 +1,18 @@
+using System.Windows.Forms;
+
+namespace Sony.Utilities.VPM.SPMPanel
+{
+    /// <summary>
+    /// Link label that always shows its focus rectangle.
+    /// </summary>
+    public class LinkLabelEx : LinkLabel
+    {
+        /// <summary>
+        /// Returns true so keyboard focus is visible even after mouse use.
+        /// </summary>
+        protected override bool ShowFocusCues
+        {
+            get { return true; }
+        }
+    }
+}
