@@ -109,5 +109,168 @@ namespace Sony.Utilities.VPM.Tests
             Assert.DoesNotContain("8d269bc5-f6a4-4907-968b-d06558e4eef1 a029102a-95eb-4d23-9b1c-492fa888ad87 1 1",
                 File.ReadAllLines(StorePath).Where(line => line.Contains(PowerSaver.ToString())));
         }
+    
+        /// <summary>
+        /// Answers the next message box, as the user would, once it is up.
+        /// </summary>
+        private static void AnswerNextMessageBox(DialogResult answer)
+        {
+            Timer timer = new Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms)
+                {
+                    if (form.Modal)
+                    {
+                        timer.Dispose();
+                        form.DialogResult = answer;
+                        return;
+                    }
+                }
+            };
+            timer.Start();
+        }
+
+        [Fact]
+        public void ResetAfterOkRestoresEveryPredefinedSchemeAndReloads()
+        {
+            Open("Power saver");
+            Pick(Choice(1, 1), 0);
+            m_Sheet.Apply();
+            Assert.Contains("Optical disc drive: On / On", Rows());
+
+            AnswerNextMessageBox(DialogResult.OK);
+            Find<Button>("Button_Reset").PerformClick();
+
+            Assert.Contains("Optical disc drive: On / Off", Rows());
+            Assert.Contains("8d269bc5-f6a4-4907-968b-d06558e4eef1 a029102a-95eb-4d23-9b1c-492fa888ad87 1 0",
+                File.ReadAllLines(StorePath).Single(line => line.Contains(PowerSaver.ToString()) && line.Contains("a029102a")));
+        }
+
+        [Fact]
+        public void ResetAfterCancelChangesNothing()
+        {
+            Open("Power saver");
+            Pick(Choice(1, 1), 0);
+            m_Sheet.Apply();
+            string before = File.ReadAllText(StorePath);
+
+            AnswerNextMessageBox(DialogResult.Cancel);
+            Find<Button>("Button_Reset").PerformClick();
+
+            Assert.Equal(before, File.ReadAllText(StorePath));
+            Assert.Contains("Optical disc drive: On / On", Rows());
+        }
+
+        [DllImport("libspmstubs.so")]
+        private static extern IntPtr FindWindowEx(IntPtr parent, IntPtr child, string className, string title);
+
+        /// <summary>
+        /// The help windows the HTML Help stand-in has opened for a file.
+        /// </summary>
+        private static int HelpShown(string file)
+        {
+            int count = 0;
+            for (IntPtr help = FindWindowEx(IntPtr.Zero, IntPtr.Zero, "HH Parent", file); help != IntPtr.Zero;
+                help = FindWindowEx(IntPtr.Zero, help, "HH Parent", file))
+            {
+                count++;
+            }
+            return count;
+        }
+
+        [Fact]
+        public void HelpShowsTheLocalFileElseTheDefaultOneElseNothing()
+        {
+            Open("Power saver");
+            Button help = Find<Button>("Button_Help");
+            LinkLabel battery = Find<LinkLabel>("LinkLabel_BatteryUseHelp");
+            int local = HelpShown(CommonPath.SPMHelpPath), shipped = HelpShown(CommonPath.SPMDefaultHelpPath);
+            int batteryShipped = HelpShown(CommonPath.SPMDefaultBatteryHelpPath);
+
+            help.PerformClick();
+            typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(battery, new object[] { new LinkLabelLinkClickedEventArgs(battery.Links[0]) });
+            Assert.Equal(shipped + 1, HelpShown(CommonPath.SPMDefaultHelpPath));
+            Assert.Equal(batteryShipped + 1, HelpShown(CommonPath.SPMDefaultBatteryHelpPath));
+
+            File.WriteAllText(CommonPath.SPMHelpPath, "<html></html>");
+            File.Move(CommonPath.SPMDefaultBatteryHelpPath, CommonPath.SPMDefaultBatteryHelpPath + ".away");
+            try
+            {
+                help.PerformClick();
+                typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(battery, new object[] { new LinkLabelLinkClickedEventArgs(battery.Links[0]) });
+            }
+            finally
+            {
+                File.Delete(CommonPath.SPMHelpPath);
+                File.Move(CommonPath.SPMDefaultBatteryHelpPath + ".away", CommonPath.SPMDefaultBatteryHelpPath);
+            }
+            Assert.Equal(local + 1, HelpShown(CommonPath.SPMHelpPath));
+            Assert.Equal(shipped + 1, HelpShown(CommonPath.SPMDefaultHelpPath));
+            Assert.Equal(batteryShipped + 1, HelpShown(CommonPath.SPMDefaultBatteryHelpPath));
+        }
+
+        [Fact]
+        public void SchemeNameRules()
+        {
+            Open("Power saver");
+            // Past GROUPBOX_TEXT_MAXLENGTH (50) only the name is shortened; an unknown name
+            // leaves the list empty.
+            m_Sheet.SelectScheme("A plan with a name far longer than the title allows");
+            Assert.Equal("Device settings for A plan with a name far longer ...", Find<GroupBox>("GroupBox_Device").Text);
+            Assert.Empty(Rows());
+
+            // The active scheme carries a bracketed suffix.
+            m_Sheet.SelectScheme("Balanced [Active]");
+            Assert.Contains("Optical disc drive: On / On", Rows());
+            Assert.Contains("Color quality: Highest (32 bit) / Highest (32 bit)", Rows());
+        }
+
+        [Fact]
+        public void SameSchemeActivatedAgainKeepsTheEdits()
+        {
+            Open("Power saver");
+            Pick(Choice(1, 1), 0);
+            m_Sheet.SelectScheme("Power saver");
+            Assert.Contains("Optical disc drive: On / On", Rows());
+        }
+
+        [Fact]
+        public void ListPutsEachFunctionUnderItsGroupInIdOrder()
+        {
+            Dictionary<int, FunctionInfo> info = new Dictionary<int, FunctionInfo>();
+            ((ISPMDataManager)Activator.CreateInstanceFrom(CommonPath.SPMDamPath, "Sony.Utilities.VPM.SPMDam.DataManager").Unwrap()).GetFunctionInfo(info);
+            using (ListViewEx list = new ListViewEx())
+            {
+                foreach (int id in new[] { 7, 2, 6, 1 })
+                {
+                    list.AddFunctionItem(id, info[id], new List<int> { 0, 1 }, null);
+                }
+                list.ReDrawItems();
+                Assert.Equal(new[] { "LCD/video", "Color quality", "Refresh rate", "Other devices", "Optical disc drive", "i.LINK port" },
+                    list.Items.Cast<ListViewItem>().Select(item => item.Text).ToArray());
+            }
+        }
+
+        [Fact]
+        public void DataIOIgnoresUnknownFunctionsAndDoesNothingBeforeIntial()
+        {
+            Type type = typeof(PowerPropertySheet).Assembly.GetType("Sony.Utilities.VPM.SPMPanel.DataIO");
+            object dataIO = Activator.CreateInstance(type, true);
+            object[] scheme = new object[] { PowerSaver };
+            type.GetMethod("SetFuncParamIndex").Invoke(dataIO, new object[] { 1, 0, 0 });
+            type.GetMethod("WriteScheme").Invoke(dataIO, scheme);
+            type.GetMethod("ReadScheme").Invoke(dataIO, scheme);
+            Assert.False(File.Exists(StorePath));
+
+            Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7 }, (int[])type.GetMethod("Intial").Invoke(dataIO, scheme));
+            type.GetMethod("SetFuncParamIndex").Invoke(dataIO, new object[] { 99, 0, 0 });
+            List<int> index = new List<int>();
+            Assert.False((bool)type.GetMethod("GetFuncParamIndex", new[] { typeof(int), typeof(List<int>) }).Invoke(dataIO, new object[] { 99, index }));
+            Assert.Null(type.GetMethod("GetFuncInfo").Invoke(dataIO, new object[] { 99 }));
+        }
     }
 }
