@@ -32,22 +32,13 @@ static scheme_t schemes[MAX_SCHEMES];
 static value_t values[MAX_VALUES];
 static int scheme_count, value_count;
 
-static void store_path(char *path, size_t size)
-{
-    const char *env = getenv("SPM_POWER_STORE");
-    if (env && *env)
-        snprintf(path, size, "%s", env);
-    else
-        stub_file_path(path, size, "powerschemes.store");
-}
-
 /* Reads the store, seeding it first when it does not exist. */
 static int load(void)
 {
     char path[4096], line[1024];
     FILE *file;
     scheme_count = value_count = 0;
-    store_path(path, sizeof path);
+    stub_store_path(path, sizeof path, "SPM_POWER_STORE", "powerschemes.store");
     if (!stub_seed(path, "powerschemes.txt"))
         return 0;
     if (!(file = fopen(path, "r")))
@@ -76,7 +67,7 @@ static int save(void)
     char path[4096], a[40], b[40], c[40];
     FILE *file;
     int i;
-    store_path(path, sizeof path);
+    stub_store_path(path, sizeof path, "SPM_POWER_STORE", "powerschemes.store");
     if (!(file = fopen(path, "w")))
         return 0;
     for (i = 0; i < scheme_count; i++) {

@@ -4,6 +4,7 @@
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <stdio.h>
+#include <stdlib.h>
 #include <string.h>
 #include <unistd.h>
 #include "stubs.h"
@@ -57,6 +58,15 @@ void stub_file_path(char *path, size_t size, const char *name)
         snprintf(path, size, "%.*s/%s", (int)(slash - info.dli_fname), info.dli_fname, name);
     else
         snprintf(path, size, "%s", name);
+}
+
+void stub_store_path(char *path, size_t size, const char *env, const char *name)
+{
+    const char *value = getenv(env);
+    if (value && *value)
+        snprintf(path, size, "%s", value);
+    else
+        stub_file_path(path, size, name);
 }
 
 int stub_seed(const char *path, const char *seed)

@@ -15,6 +15,8 @@ void format_guid(const GUID *guid, char *text);
 int utf8_to_utf16(const char *text, uint16_t *out, int size);
 /* The path of a file beside this library. */
 void stub_file_path(char *path, size_t size, const char *name);
+/* The file the environment variable env names, else the file name beside this library. */
+void stub_store_path(char *path, size_t size, const char *env, const char *name);
 /* Copies the seed file beside this library to path when path does not exist. */
 int stub_seed(const char *path, const char *seed);
 #endif
