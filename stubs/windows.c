@@ -110,8 +110,9 @@ typedef struct { float x, y, width, height; } RectF;
 /* The text arrives as UTF-8 (CharSet.Auto under Mono); count is in characters, -1 for all. */
 int32_t DrawText(void *hdc, const char *text, int32_t count, RECT *rect, uint32_t format)
 {
+    /* libgdiplus and its functions are looked up once, at the first call. */
     static void *gdiplus;
-    int (*create_format)(int, int, void **), (*set_flags)(void *, int), (*set_align)(void *, int),
+    static int (*create_format)(int, int, void **), (*set_flags)(void *, int), (*set_align)(void *, int),
         (*set_line_align)(void *, int), (*set_trimming)(void *, int), (*create_brush)(uint32_t, void **),
         (*draw)(void *, const uint16_t *, int, void *, const RectF *, void *, void *), (*delete_brush)(void *),
         (*delete_format)(void *);
@@ -123,17 +124,19 @@ int32_t DrawText(void *hdc, const char *text, int32_t count, RECT *rect, uint32_
     uint32_t c;
     if (!dc || !dc->font || !text || !rect)
         return 0;
-    if (!gdiplus && !(gdiplus = dlopen("libgdiplus.so.0", RTLD_NOW)))
-        return 0;
-    create_format = dlsym(gdiplus, "GdipCreateStringFormat");
-    set_flags = dlsym(gdiplus, "GdipSetStringFormatFlags");
-    set_align = dlsym(gdiplus, "GdipSetStringFormatAlign");
-    set_line_align = dlsym(gdiplus, "GdipSetStringFormatLineAlign");
-    set_trimming = dlsym(gdiplus, "GdipSetStringFormatTrimming");
-    create_brush = dlsym(gdiplus, "GdipCreateSolidFill");
-    draw = dlsym(gdiplus, "GdipDrawString");
-    delete_brush = dlsym(gdiplus, "GdipDeleteBrush");
-    delete_format = dlsym(gdiplus, "GdipDeleteStringFormat");
+    if (!gdiplus) {
+        if (!(gdiplus = dlopen("libgdiplus.so.0", RTLD_NOW)))
+            return 0;
+        create_format = dlsym(gdiplus, "GdipCreateStringFormat");
+        set_flags = dlsym(gdiplus, "GdipSetStringFormatFlags");
+        set_align = dlsym(gdiplus, "GdipSetStringFormatAlign");
+        set_line_align = dlsym(gdiplus, "GdipSetStringFormatLineAlign");
+        set_trimming = dlsym(gdiplus, "GdipSetStringFormatTrimming");
+        create_brush = dlsym(gdiplus, "GdipCreateSolidFill");
+        draw = dlsym(gdiplus, "GdipDrawString");
+        delete_brush = dlsym(gdiplus, "GdipDeleteBrush");
+        delete_format = dlsym(gdiplus, "GdipDeleteStringFormat");
+    }
     if (!create_format || !set_flags || !set_align || !set_line_align || !set_trimming || !create_brush || !draw ||
         !delete_brush || !delete_format)
         return 0;
