@@ -13,22 +13,6 @@ namespace Sony.Utilities.VPM.Tests
         private const int OPTICAL_DRIVE = 1;
         private const int COLOR_QUALITY = 6;
 
-        /// <summary>
-        /// As DataIO and the Panel's Reset load it: by path and type name.
-        /// </summary>
-        private static ISPMDataManager LoadDataManager()
-        {
-            return Activator.CreateInstanceFrom(CommonPath.SPMDamPath, "Sony.Utilities.VPM.SPMDam.DataManager").Unwrap() as ISPMDataManager;
-        }
-
-        private static Dictionary<int, FuncParamIndex> ReadPowerSaver()
-        {
-            Guid scheme = PowerSaver;
-            Dictionary<int, FuncParamIndex> param = new Dictionary<int, FuncParamIndex>();
-            Assert.True(LoadDataManager().GetParameter(ref scheme, param));
-            return param;
-        }
-
         [Fact]
         public void ReadsFunctionsAndTheSchemesPositions()
         {

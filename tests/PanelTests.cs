@@ -180,6 +180,15 @@ namespace Sony.Utilities.VPM.Tests
             return count;
         }
 
+        /// <summary>
+        /// What a click on the link raises.
+        /// </summary>
+        private static void Click(LinkLabel link)
+        {
+            typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
+        }
+
         [Fact]
         public void HelpShowsTheLocalFileElseTheDefaultOneElseNothing()
         {
@@ -190,8 +199,7 @@ namespace Sony.Utilities.VPM.Tests
             int batteryShipped = HelpShown(CommonPath.SPMDefaultBatteryHelpPath);
 
             help.PerformClick();
-            typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(battery, new object[] { new LinkLabelLinkClickedEventArgs(battery.Links[0]) });
+            Click(battery);
             Assert.Equal(shipped + 1, HelpShown(CommonPath.SPMDefaultHelpPath));
             Assert.Equal(batteryShipped + 1, HelpShown(CommonPath.SPMDefaultBatteryHelpPath));
 
@@ -200,8 +208,7 @@ namespace Sony.Utilities.VPM.Tests
             try
             {
                 help.PerformClick();
-                typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .Invoke(battery, new object[] { new LinkLabelLinkClickedEventArgs(battery.Links[0]) });
+                Click(battery);
             }
             finally
             {
@@ -242,7 +249,7 @@ namespace Sony.Utilities.VPM.Tests
         public void ListPutsEachFunctionUnderItsGroupInIdOrder()
         {
             Dictionary<int, FunctionInfo> info = new Dictionary<int, FunctionInfo>();
-            ((ISPMDataManager)Activator.CreateInstanceFrom(CommonPath.SPMDamPath, "Sony.Utilities.VPM.SPMDam.DataManager").Unwrap()).GetFunctionInfo(info);
+            LoadDataManager().GetFunctionInfo(info);
             using (ListViewEx list = new ListViewEx())
             {
                 foreach (int id in new[] { 7, 2, 6, 1 })

@@ -40,14 +40,6 @@ namespace Sony.Utilities.VPM.Tests
         private Button ButtonBack { get { return Find<Button>("buttonBack"); } }
         private Button ButtonCancel { get { return Find<Button>("buttonCancel"); } }
 
-        private static Dictionary<int, FuncParamIndex> ReadPowerSaver()
-        {
-            Guid scheme = PowerSaver;
-            Dictionary<int, FuncParamIndex> param = new Dictionary<int, FuncParamIndex>();
-            ((ISPMDataManager)Activator.CreateInstanceFrom(CommonPath.SPMDamPath, "Sony.Utilities.VPM.SPMDam.DataManager").Unwrap()).GetParameter(ref scheme, param);
-            return param;
-        }
-
         private void GoToLastPage()
         {
             while (ButtonNext.Enabled)
