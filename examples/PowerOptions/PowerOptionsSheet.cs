@@ -103,16 +103,16 @@ namespace Sony.Utilities.VPM.Examples
         }
 
         /// <summary>
-        /// The user goes to the first page, picks another scheme and comes back: the page is
-        /// hidden meanwhile and shown, so painted anew, after it is active again.
+        /// The user goes to the first page, picks another scheme and comes back: as a native sheet
+        /// does, the page's control is left visible and is painted anew, with its children, after
+        /// it is active again.
         /// </summary>
         public void SelectScheme(string schemeName)
         {
             Notify(PSN.KILLACTIVE);
-            m_PageControl.Visible = false;
             SetWindowText(m_SchemeCombo, schemeName);
             Notify(PSN.SETACTIVE);
-            m_PageControl.Visible = true;
+            m_PageControl.Invalidate(true);
         }
 
         /// <summary>
