@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -24,6 +25,7 @@ namespace Sony.Utilities.VPM.Tests
         private void Open(string schemeName)
         {
             m_Sheet = new PowerOptionsSheet(schemeName);
+            m_Form.ClientSize = m_Sheet.PageControl.Size;
             m_Form.Controls.Add(m_Sheet.PageControl);
             m_Form.Show();
         }
@@ -46,17 +48,55 @@ namespace Sony.Utilities.VPM.Tests
         private ListViewEx List { get { return Find<ListViewEx>("ListView_PowerLst"); } }
 
         /// <summary>
-        /// The rows as shown: a group's name, or a function's name with its two choices.
+        /// The rows as shown: a group's name, or a function's name with its two choices; with
+        /// onScreen, a choice the user doesn't see is left empty.
         /// </summary>
-        private List<string> Rows()
+        private List<string> Rows(bool onScreen = false)
         {
             List<string> rows = new List<string>();
             foreach (ListViewItem item in List.Items)
             {
                 ListViewEx.ListViewFuncItem func = item as ListViewEx.ListViewFuncItem;
-                rows.Add(func == null ? item.Text : func.FuncName + ": " + func.ComboBoxLst[0].Text + " / " + func.ComboBoxLst[1].Text);
+                rows.Add(func == null ? item.Text : func.FuncName + ": " + Shown(func, 0, onScreen) + " / " + Shown(func, 1, onScreen));
             }
             return rows;
+        }
+
+        /// <summary>
+        /// A choice's text, or with onScreen empty unless its box lies in the list within its
+        /// column and the screen there shows dark pixels (its text), not a window covering it.
+        /// </summary>
+        private string Shown(ListViewEx.ListViewFuncItem func, int index, bool onScreen)
+        {
+            ComboBox box = func.ComboBoxLst[index];
+            if (!onScreen)
+            {
+                return box.Text;
+            }
+            Rectangle cell = func.GetSubRect(index + 1);
+            if (box.Width == 0 || box.Left < cell.Left || box.Right > cell.Right || !List.ClientRectangle.Contains(box.Bounds))
+            {
+                return string.Empty;
+            }
+            Rectangle area = box.RectangleToScreen(box.ClientRectangle);
+            using (Bitmap shot = new Bitmap(area.Width, area.Height))
+            {
+                using (Graphics graphics = Graphics.FromImage(shot))
+                {
+                    graphics.CopyFromScreen(area.Location, Point.Empty, area.Size);
+                }
+                for (int x = 0; x < shot.Width; x++)
+                {
+                    for (int y = 0; y < shot.Height; y++)
+                    {
+                        if (shot.GetPixel(x, y).GetBrightness() < 0.3f)
+                        {
+                            return box.Text;
+                        }
+                    }
+                }
+            }
+            return string.Empty;
         }
 
         private ComboBox Choice(int funcID, int column)
@@ -233,7 +273,9 @@ namespace Sony.Utilities.VPM.Tests
             // The active scheme carries a bracketed suffix.
             m_Sheet.SelectScheme("Balanced [Active]");
             Assert.Contains("Optical disc drive: On / On", Rows());
-            Assert.Contains("Color quality: Highest (32 bit) / Highest (32 bit)", Rows());
+            // Once painted, the user sees every choice.
+            Application.DoEvents();
+            Assert.Equal(Rows(), Rows(true));
         }
 
         [Fact]
