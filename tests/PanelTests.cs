@@ -139,6 +139,19 @@ namespace Sony.Utilities.VPM.Tests
         }
 
         [Fact]
+        public void ChangedChoiceIsWrittenOnApplyWithTheFocusOutsideThePage()
+        {
+            Open("Power saver");
+            Pick(Choice(1, 1), 0);
+            // The user clicks a control of the dialog, such as its scheme list, before Apply.
+            Button outside = new Button();
+            m_Form.Controls.Add(outside);
+            outside.Focus();
+            m_Sheet.Apply();
+            Assert.Equal(0, ReadPowerSaver()[1].DCIndex);
+        }
+
+        [Fact]
         public void ApplyWithoutAChangeWritesNothing()
         {
             Open("Power saver");

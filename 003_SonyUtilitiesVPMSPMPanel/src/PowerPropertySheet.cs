@@ -559,8 +559,9 @@ namespace Sony.Utilities.VPM.SPMPanel
             ComboBoxEx cmbBox = null;
 
             // An open drop-down is closed with a button-down message, and focus is moved to the
-            // list before the scheme is written.
-            if (typeof(ComboBoxEx) == this.ActiveControl.GetType()) {
+            // list before the scheme is written. With no control of the page focused there is
+            // nothing to close.
+            if (this.ActiveControl != null && typeof(ComboBoxEx) == this.ActiveControl.GetType()) {
                 cmbBox = (ComboBoxEx)this.ActiveControl;
 
                 if (cmbBox.DroppedDown) {
