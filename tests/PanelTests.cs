@@ -280,7 +280,7 @@ namespace Sony.Utilities.VPM.Tests
             // Past GROUPBOX_TEXT_MAXLENGTH (50) only the name is shortened; an unknown name
             // leaves the list empty.
             m_Sheet.SelectScheme("A plan with a name far longer than the title allows");
-            Assert.Equal("Device settings for A plan with a name far longer ...", Find<GroupBox>("GroupBox_Device").Text);
+            Assert.Equal("Device settings for A plan with a name far long...", Find<GroupBox>("GroupBox_Device").Text);
             Assert.Empty(Rows());
 
             // The active scheme carries a bracketed suffix.

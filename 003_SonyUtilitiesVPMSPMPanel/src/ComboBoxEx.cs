@@ -11,15 +11,22 @@ namespace Sony.Utilities.VPM.SPMPanel
 	{
 		private System.ComponentModel.IContainer components = null;
         /// <summary>
-        /// Converts a 96-DPI pixel size to the screen DPI. A new Graphics is created on each call.
+        /// Converts a 96-DPI pixel size to the screen DPI. A new Graphics is created and disposed
+        /// on each call.
         /// </summary>
         private int ScaleX(int x)
         {
-            return Win32.MulDiv(x, (int)(this.CreateGraphics().DpiX), 96);
+            using (Graphics graphics = this.CreateGraphics())
+            {
+                return Win32.MulDiv(x, (int)(graphics.DpiX), 96);
+            }
         }
         private int ScaleY(int y)
         {
-            return Win32.MulDiv(y, (int)(this.CreateGraphics().DpiY), 96);
+            using (Graphics graphics = this.CreateGraphics())
+            {
+                return Win32.MulDiv(y, (int)(graphics.DpiY), 96);
+            }
         } 
 
         protected override bool ShowFocusCues
@@ -229,8 +236,8 @@ namespace Sony.Utilities.VPM.SPMPanel
 											  };
 
                 gc.FillRectangle(Brushes.White, rect);
-                gc.DrawPolygon(new Pen(Color.Black), ptsDropBtnTram);
-                gc.FillPolygon(new SolidBrush(SystemColors.WindowFrame), ptsDropBtnTram);
+                gc.DrawPolygon(Pens.Black, ptsDropBtnTram);
+                gc.FillPolygon(SystemBrushes.WindowFrame, ptsDropBtnTram);
                 this.PaintText(this, gc, true);
             }
             else
@@ -306,9 +313,9 @@ namespace Sony.Utilities.VPM.SPMPanel
                 if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
                 {
 
-                    g.FillRectangle(new SolidBrush(SystemColors.Highlight), rect);
+                    g.FillRectangle(SystemBrushes.Highlight, rect);
 
-                    DrawStringEllipsis(content, g, this.Font, new SolidBrush(Color.White), rect,false);
+                    DrawStringEllipsis(content, g, this.Font, Brushes.White, rect,false);
 
                     Pen myPen = new Pen(Color.Black, 1);
                     myPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
@@ -317,11 +324,12 @@ namespace Sony.Utilities.VPM.SPMPanel
                     rect.Width = rect.Width - 1;
                     rect.Height = rect.Height - 1;
                     e.Graphics.DrawRectangle(myPen, rect);
+                    myPen.Dispose();
                 }
                 else
                 {
-                    g.FillRectangle(new SolidBrush(Color.White), rect);
-                    DrawStringEllipsis(content, g, this.Font, new SolidBrush(Color.Black), rect,true);
+                    g.FillRectangle(Brushes.White, rect);
+                    DrawStringEllipsis(content, g, this.Font, Brushes.Black, rect,true);
                 }
             }
         }
@@ -352,8 +360,8 @@ namespace Sony.Utilities.VPM.SPMPanel
                 {
                     if (flag)
                     {
-                        g.FillRectangle(new SolidBrush(Color.White), rect);
-                        DrawStringEllipsis(content, g, this.Font, new SolidBrush(Color.Black), rect,true);
+                        g.FillRectangle(Brushes.White, rect);
+                        DrawStringEllipsis(content, g, this.Font, Brushes.Black, rect,true);
 
                     }
                     else
@@ -363,12 +371,12 @@ namespace Sony.Utilities.VPM.SPMPanel
                         // pixel.
                         rect.Y -= 1;
                         rect.Height -= 5;
-                        g.FillRectangle(new SolidBrush(SystemColors.Highlight), rect);
+                        g.FillRectangle(SystemBrushes.Highlight, rect);
                         ControlPaint.DrawFocusRectangle(g, rect);
                         rect.Y+=1;
 
 
-                        DrawStringEllipsis(content, g, this.Font, new SolidBrush(Color.White), rect,false);
+                        DrawStringEllipsis(content, g, this.Font, Brushes.White, rect,false);
                     }
                 }
             }

@@ -554,8 +554,8 @@ namespace Sony.Utilities.VPM.SPMPanel
         }
 
         /// <summary>
-        /// Resets all rows and removes every combo box child; call ReDrawItems afterwards to
-        /// rebuild the Items list.
+        /// Resets all rows and removes and disposes every combo box child; call ReDrawItems
+        /// afterwards to rebuild the Items list.
         /// </summary>
         public void DelFunctionItem()
         {
@@ -563,7 +563,13 @@ namespace Sony.Utilities.VPM.SPMPanel
             m_GroupItemDic.Clear();
             m_FuncItemDic.Clear();
             m_FuncDrawItemDic.Clear();
+            Control[] comboBoxes = new Control[Controls.Count];
+            Controls.CopyTo(comboBoxes, 0);
             Controls.Clear();
+            foreach (Control comboBox in comboBoxes)
+            {
+                comboBox.Dispose();
+            }
         }
 
         private void DrawFuncItem(Graphics graphic, ListViewFuncItem funcItem)
@@ -729,6 +735,10 @@ namespace Sony.Utilities.VPM.SPMPanel
                 g.DrawLine(shadow1, rc.X, rc.Y + rc.Height - 3, rc.X + rc.Width, rc.Y + rc.Height - 3);
                 g.DrawLine(shadow2, rc.X, rc.Y + rc.Height - 2, rc.X + rc.Width, rc.Y + rc.Height - 2);
                 g.DrawLine(shadow3, rc.X, rc.Y + rc.Height - 1, rc.X + rc.Width, rc.Y + rc.Height - 1);
+                hotbackbrush.Dispose();
+                shadow1.Dispose();
+                shadow2.Dispose();
+                shadow3.Dispose();
                 // Height shrinks by 7 so the etched separator on the right does not touch the
                 // bottom shading lines.
                 rc.Height -= 7;
@@ -743,6 +753,9 @@ namespace Sony.Utilities.VPM.SPMPanel
                 g.DrawLine(uncheck1, rc.X, rc.Y + rc.Height - 3, rc.X + rc.Width, rc.Y + rc.Height - 3);
                 g.DrawLine(uncheck2, rc.X + 2, rc.Y + rc.Height - 2, rc.X + rc.Width - 2, rc.Y + rc.Height - 2);
                 g.DrawLine(uncheck3, rc.X + 3, rc.Y + rc.Height - 1, rc.X + rc.Width - 3, rc.Y + rc.Height - 1);
+                uncheck1.Dispose();
+                uncheck2.Dispose();
+                uncheck3.Dispose();
             }
         }
 
@@ -865,7 +878,11 @@ namespace Sony.Utilities.VPM.SPMPanel
 
             // DPI is rounded up to the next of 96, 120, 144 or 192. Example: 110 becomes 120,
             // which gives a 20-pixel icon.
-            int horDPIValue = (int)this.CreateGraphics().DpiX;
+            int horDPIValue;
+            using (Graphics graphics = this.CreateGraphics())
+            {
+                horDPIValue = (int)graphics.DpiX;
+            }
             int dpiValue = 96;
 
             if (horDPIValue > 144)
@@ -918,6 +935,11 @@ namespace Sony.Utilities.VPM.SPMPanel
             {
                 graphic.DrawImage(iconOther, rect.X + 6, rect.Y + (rect.Height / 2) - (iconDimension * 5 / 8), iconDimension, iconDimension);
             }
+
+            iconDisp.Dispose();
+            iconOther.Dispose();
+            icDisp.Dispose();
+            icOther.Dispose();
         }
     }
 }

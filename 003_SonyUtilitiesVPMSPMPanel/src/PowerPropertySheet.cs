@@ -42,12 +42,18 @@ namespace Sony.Utilities.VPM.SPMPanel
         private int ScaleX(int x)
         {
             // MulDiv rounds x * dpi / 96. At 144 DPI, 800 becomes 1200.
-            return Win32.MulDiv(x, (int)(CreateGraphics().DpiX), 96);
+            using (Graphics graphics = CreateGraphics())
+            {
+                return Win32.MulDiv(x, (int)(graphics.DpiX), 96);
+            }
         }
 
         private int ScaleY(int y)
         {
-            return Win32.MulDiv(y, (int)(CreateGraphics().DpiY), 96);
+            using (Graphics graphics = CreateGraphics())
+            {
+                return Win32.MulDiv(y, (int)(graphics.DpiY), 96);
+            }
         }
         #endregion
 
@@ -82,7 +88,11 @@ namespace Sony.Utilities.VPM.SPMPanel
             //
             #region Dpi
 
-            int dpi = (int)CreateGraphics().DpiX;
+            int dpi;
+            using (Graphics graphics = CreateGraphics())
+            {
+                dpi = (int)graphics.DpiX;
+            }
             int compatibilityScale = 96;
 
             if (dpi > 144)
@@ -394,6 +404,7 @@ namespace Sony.Utilities.VPM.SPMPanel
             rect.Y -= 1;
             rect.Height += 1;
             e.Graphics.DrawRectangle(p, rect);
+            p.Dispose();
         }
 
         private void Label_Introduce_Paint(object sender, PaintEventArgs e) {
@@ -612,9 +623,9 @@ namespace Sony.Utilities.VPM.SPMPanel
                 }
                 else {
                     // Shortens only the scheme name so the whole title fits. With a limit of 50
-                    // and a 58-character title, 8 characters are cut from the end of the name and
-                    // "..." is added, so the final title is 53 characters.
-                    newName = newName.Substring(0, newName.Length - (newGourpTitle.Length - GROUPBOX_TEXT_MAXLENGTH));
+                    // and a 58-character title, 11 characters are cut from the end of the name and
+                    // "..." is added, so the final title is 50 characters.
+                    newName = newName.Substring(0, newName.Length - (newGourpTitle.Length - GROUPBOX_TEXT_MAXLENGTH) - "...".Length);
                     newName += "...";
                     this.GroupBox_Device.Text = m_StringTable.GetString("IDS_GROUPBOX_TITLE_FRONT") + newName + m_StringTable.GetString("IDS_GROUPBOX_TITLE_AFTER");
                 }
@@ -719,13 +730,12 @@ namespace Sony.Utilities.VPM.SPMPanel
 
                         if (res == (uint)ERROR_CODE.ERROR_SUCCESS)
                         {
-                            // Substring containment sets isSuccess on its own. schemeGuid is
-                            // assigned only on an exact match or on a match with the bracket
-                            // suffix stripped.
+                            // Success, and schemeGuid, come only from an exact match or from a
+                            // match with the bracket suffix stripped.
                             if (strName.IndexOf(strDescription.Trim(new char[] { '\0' })) >= 0)
                             {
-                                isSuccess = true;
                                 if (strName.Trim(new char[] { '\0' }) == strDescription.Trim(new char[] { '\0' })) {
+                                    isSuccess = true;
                                     schemeGuid = EnumPowerGuid;
                                     break;
                                 }                                
@@ -737,6 +747,7 @@ namespace Sony.Utilities.VPM.SPMPanel
                                     // gives "Name".
                                     if (strDescription.Trim(new char[] { '\0' }) == strName.Trim(new char[] { '\0' }).Substring(0, strName.LastIndexOf("[") - 1))
                                     {
+                                        isSuccess = true;
                                         schemeGuid = EnumPowerGuid;
                                         break;
                                     }

@@ -231,7 +231,9 @@ namespace Sony.Utilities.VPM.SPMPanel
       internal IntPtr lParam;
       internal PropSheetCallback pfnCallback;
       internal int pcRefParent;
+      [MarshalAs(UnmanagedType.LPWStr)]
       internal string pszHeaderTitle;
+      [MarshalAs(UnmanagedType.LPWStr)]
       internal string pszHeaderSubTitle;
     }
 

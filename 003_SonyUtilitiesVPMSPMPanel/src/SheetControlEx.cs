@@ -61,6 +61,11 @@ namespace Sony.Utilities.VPM.SPMPanel
             {
                 components.Dispose();
             }
+            if (m_DlgTemplate != IntPtr.Zero)
+            {
+                Marshal.FreeHGlobal(m_DlgTemplate);
+                m_DlgTemplate = IntPtr.Zero;
+            }
             base.Dispose(disposing);
         }
 
@@ -172,7 +177,7 @@ namespace Sony.Utilities.VPM.SPMPanel
                     break;
                 case PSN.KILLACTIVE:
                     // A nonzero result keeps this page active; m_FocusFlag is set when Enter was
-                    // pressed on a ButtonEx.
+                    // pressed on a ButtonEx, and OnKillActive returns nonzero to refuse leaving.
                     if (this.m_FocusFlag)
                     {
                         pResult = 1;
@@ -181,7 +186,10 @@ namespace Sony.Utilities.VPM.SPMPanel
                     {
                         pResult = 0;
                     }
-                    this.OnKillActive();
+                    if (this.OnKillActive() != 0)
+                    {
+                        pResult = 1;
+                    }
                     break;
                 case PSN.APPLY:
                     // OnApply runs only when the page is marked modified; the flag is cleared only
