@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -60,6 +61,41 @@ namespace Sony.Utilities.VPM.Tests
             Assert.True(ButtonNext.Enabled);
             Assert.Equal("Cancel", ButtonCancel.Text);
             Assert.False(Find<Button>("buttonHelp").Visible);
+
+            // The header's title, right of the 32-pixel glyph and its margins (x 52), is drawn
+            // whole, not cut short with an ellipsis.
+            Application.DoEvents();
+            float titleWidth;
+            using (Graphics graphics = m_Wizard.CreateGraphics())
+            {
+                titleWidth = graphics.MeasureString(m_Wizard.Title, m_Wizard.HeaderTitleFont).Width;
+            }
+            Assert.True(RightmostDarkPixel(new Rectangle(0, 8, m_Wizard.Width, m_Wizard.HeaderTitleFont.Height)) > 52 + titleWidth * 0.8f);
+        }
+
+        /// <summary>
+        /// The x of the rightmost dark (text) pixel shown on screen in an area of the wizard.
+        /// </summary>
+        private int RightmostDarkPixel(Rectangle area)
+        {
+            using (Bitmap shot = new Bitmap(area.Width, area.Height))
+            {
+                using (Graphics graphics = Graphics.FromImage(shot))
+                {
+                    graphics.CopyFromScreen(m_Wizard.PointToScreen(area.Location), Point.Empty, area.Size);
+                }
+                for (int x = shot.Width - 1; x >= 0; x--)
+                {
+                    for (int y = 0; y < shot.Height; y++)
+                    {
+                        if (shot.GetPixel(x, y).GetBrightness() < 0.3f)
+                        {
+                            return area.X + x;
+                        }
+                    }
+                }
+            }
+            return -1;
         }
 
         [Fact]

@@ -781,6 +781,11 @@ namespace Sony.Utilities.VPM.SPMDeviceWizard
                 headerTitleBounds, headerFormat);
             e.Graphics.DrawString(m_Description, titleFont, SystemBrushes.WindowText,
                 headerDescriptionBounds, headerFormat);
+            // Without a title font set, HeaderTitleFont made a new font for this paint.
+            if (m_HeaderTitleFont == null)
+            {
+                headerFont.Dispose();
+            }
 
             Rectangle footerBackground = ClientRectangle;
             // The footer band is the bottom FOOTER_AREA_HEIGHT units. At 96 DPI with Height 360,
@@ -791,7 +796,12 @@ namespace Sony.Utilities.VPM.SPMDeviceWizard
                        Border3DSide.Top);
             
             // draw line separately
-            if (CreateGraphics().DpiX > 96.0)
+            float dpiX;
+            using (Graphics graphics = CreateGraphics())
+            {
+                dpiX = graphics.DpiX;
+            }
+            if (dpiX > 96.0)
             {
                 // line above the buttons
                 Pen aPen = new Pen(Color.Black);
@@ -1092,12 +1102,18 @@ namespace Sony.Utilities.VPM.SPMDeviceWizard
         {
             // Converts from 96 DPI to the screen's DPI. At 96 the value is unchanged, and at 120
             // DPI 100 becomes 125.
-            return Program.MulDiv(x, (int)(CreateGraphics().DpiX), 96);
+            using (Graphics graphics = CreateGraphics())
+            {
+                return Program.MulDiv(x, (int)(graphics.DpiX), 96);
+            }
         }
 
         private int ScaleY(int y)
         {
-            return Program.MulDiv(y, (int)(CreateGraphics().DpiY), 96);
+            using (Graphics graphics = CreateGraphics())
+            {
+                return Program.MulDiv(y, (int)(graphics.DpiY), 96);
+            }
         }
 
         private void DrawTextEx(Graphics graphic, String strLabel, Rectangle rect)
