@@ -29,6 +29,8 @@ namespace Sony.Utilities.VPM.SPMDeviceWizard
             Form form = new Form();
             CustomWizard wizard = new CustomWizard();
             form.ClientSize = wizard.Size;
+            // The wizard scales itself to the screen's DPI when it loads.
+            wizard.SizeChanged += delegate { form.ClientSize = wizard.Size; };
             form.Text = wizard.Title;
             form.FormBorderStyle = FormBorderStyle.FixedDialog;
             form.MaximizeBox = false;
