@@ -78,25 +78,7 @@ namespace Sony.Utilities.VPM.Tests
             {
                 return string.Empty;
             }
-            Rectangle area = box.RectangleToScreen(box.ClientRectangle);
-            using (Bitmap shot = new Bitmap(area.Width, area.Height))
-            {
-                using (Graphics graphics = Graphics.FromImage(shot))
-                {
-                    graphics.CopyFromScreen(area.Location, Point.Empty, area.Size);
-                }
-                for (int x = 0; x < shot.Width; x++)
-                {
-                    for (int y = 0; y < shot.Height; y++)
-                    {
-                        if (shot.GetPixel(x, y).GetBrightness() < 0.3f)
-                        {
-                            return box.Text;
-                        }
-                    }
-                }
-            }
-            return string.Empty;
+            return RightmostDarkPixel(box.RectangleToScreen(box.ClientRectangle)) >= 0 ? box.Text : string.Empty;
         }
 
         private ComboBox Choice(int funcID, int column)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using Sony.Utilities.VPM.SPMCommon;
 using Xunit;
@@ -37,6 +38,32 @@ namespace Sony.Utilities.VPM.Tests
             Dictionary<int, FuncParamIndex> param = new Dictionary<int, FuncParamIndex>();
             Assert.True(LoadDataManager().GetParameter(ref scheme, param));
             return param;
+        }
+
+        /// <summary>
+        /// The x, from the area's left edge, of the rightmost dark (text) pixel that the screen
+        /// shows in an area of it; -1 when there is none.
+        /// </summary>
+        protected static int RightmostDarkPixel(Rectangle area)
+        {
+            using (Bitmap shot = new Bitmap(area.Width, area.Height))
+            {
+                using (Graphics graphics = Graphics.FromImage(shot))
+                {
+                    graphics.CopyFromScreen(area.Location, Point.Empty, area.Size);
+                }
+                for (int x = shot.Width - 1; x >= 0; x--)
+                {
+                    for (int y = 0; y < shot.Height; y++)
+                    {
+                        if (shot.GetPixel(x, y).GetBrightness() < 0.3f)
+                        {
+                            return x;
+                        }
+                    }
+                }
+            }
+            return -1;
         }
 
         public virtual void Dispose()

@@ -70,32 +70,8 @@ namespace Sony.Utilities.VPM.Tests
             {
                 titleWidth = graphics.MeasureString(m_Wizard.Title, m_Wizard.HeaderTitleFont).Width;
             }
-            Assert.True(RightmostDarkPixel(new Rectangle(0, 8, m_Wizard.Width, m_Wizard.HeaderTitleFont.Height)) > 52 + titleWidth * 0.8f);
-        }
-
-        /// <summary>
-        /// The x of the rightmost dark (text) pixel shown on screen in an area of the wizard.
-        /// </summary>
-        private int RightmostDarkPixel(Rectangle area)
-        {
-            using (Bitmap shot = new Bitmap(area.Width, area.Height))
-            {
-                using (Graphics graphics = Graphics.FromImage(shot))
-                {
-                    graphics.CopyFromScreen(m_Wizard.PointToScreen(area.Location), Point.Empty, area.Size);
-                }
-                for (int x = shot.Width - 1; x >= 0; x--)
-                {
-                    for (int y = 0; y < shot.Height; y++)
-                    {
-                        if (shot.GetPixel(x, y).GetBrightness() < 0.3f)
-                        {
-                            return area.X + x;
-                        }
-                    }
-                }
-            }
-            return -1;
+            Rectangle header = new Rectangle(0, 8, m_Wizard.Width, m_Wizard.HeaderTitleFont.Height);
+            Assert.True(RightmostDarkPixel(m_Wizard.RectangleToScreen(header)) > 52 + titleWidth * 0.8f);
         }
 
         [Fact]
