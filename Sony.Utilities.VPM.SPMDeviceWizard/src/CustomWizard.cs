@@ -739,17 +739,15 @@ namespace Sony.Utilities.VPM.SPMDeviceWizard
 
             // A 12-unit margin around the glyph. At 144 DPI it becomes 18, and the 32 glyph
             // becomes 48.
-            int barMargins = (int)Math.Floor((12) * 1.0);
+            int barMargins = 12;
             barMargins = ScaleX(barMargins);              
             int scaledGlyphSize = ScaleX(HEADER_GLYPH_SIZE);
             headerGlyphBounds.Location = new Point(barMargins, barMargins);
             headerGlyphBounds.Size = new Size(scaledGlyphSize, scaledGlyphSize);
 
             Icon icon = HeaderImage;
-            // The names are crossed: titleFont holds HeaderFont and draws the description, while
-            // headerFont holds HeaderTitleFont and draws the title.
-            Font titleFont = HeaderFont;
-            Font headerFont = HeaderTitleFont;
+            Font descriptionFont = HeaderFont;
+            Font titleFont = HeaderTitleFont;
 
             // Without an icon, a focus rectangle marks the glyph's place.
             if (icon == null)
@@ -763,7 +761,7 @@ namespace Sony.Utilities.VPM.SPMDeviceWizard
 
             // A width of 0 measures without wrapping. The height is rounded up so descenders are
             // not clipped.
-            int titleTopOffset = (int)Math.Ceiling(e.Graphics.MeasureString(m_Title, headerFont, 0, headerFormat).Height);
+            int titleTopOffset = (int)Math.Ceiling(e.Graphics.MeasureString(m_Title, titleFont, 0, headerFormat).Height);
             titleTopOffset = ScaleY(titleTopOffset);
             int labelLeft = headerGlyphBounds.Right + ScaleX(HEADER_TEXT_PADDING); 
             int labelTop = ScaleY(8);
@@ -777,14 +775,14 @@ namespace Sony.Utilities.VPM.SPMDeviceWizard
             headerDescriptionBounds.Size = new Size(Width - headerGlyphBounds.Right
                 - ScaleX(16), ScaleY(HEADER_AREA_HEIGHT) - headerDescriptionBounds.Y);
 
-            e.Graphics.DrawString(m_Title, headerFont, SystemBrushes.WindowText,
+            e.Graphics.DrawString(m_Title, titleFont, SystemBrushes.WindowText,
                 headerTitleBounds, headerFormat);
-            e.Graphics.DrawString(m_Description, titleFont, SystemBrushes.WindowText,
+            e.Graphics.DrawString(m_Description, descriptionFont, SystemBrushes.WindowText,
                 headerDescriptionBounds, headerFormat);
             // Without a title font set, HeaderTitleFont made a new font for this paint.
             if (m_HeaderTitleFont == null)
             {
-                headerFont.Dispose();
+                titleFont.Dispose();
             }
 
             Rectangle footerBackground = ClientRectangle;
