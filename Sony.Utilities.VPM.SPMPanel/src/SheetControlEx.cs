@@ -143,9 +143,9 @@ namespace Sony.Utilities.VPM.SPMPanel
                     {
                         break;
                     }
-                    // Index 0 is the dialog's message-result slot; returning true below makes the
-                    // sheet read pResult from it.
-                    Win32.SetWindowLong(m_Win32DlgHandle, 0, pResult);
+                    // Returning true below makes the sheet read pResult from the dialog's
+                    // message-result slot.
+                    Win32.SetWindowLong(m_Win32DlgHandle, (int)DWL.MSGRESULT, pResult);
                     break;
 
                 // Returning false after the refresh lets default painting continue.
@@ -171,8 +171,7 @@ namespace Sony.Utilities.VPM.SPMPanel
             }
             switch ((PSN)(int)pnmh.code)
             {
-                // PSN.FIRST has the same code as the set-active notification.
-                case PSN.FIRST:
+                case PSN.SETACTIVE:
                     pResult = this.OnSetActive();
                     break;
                 case PSN.KILLACTIVE:
@@ -222,15 +221,13 @@ namespace Sony.Utilities.VPM.SPMPanel
 
                     try
                     {
-                        // 9 is the Tab virtual key; 256 and 257 are key-down and key-up. && binds
-                        // tighter than ||, so key-down always matches, and key-up only when the
-                        // active control is last in tab order.
-                        if ((int)msg.wParam == 9 && msg.message == 256 || (int)msg.wParam == 9 && msg.message == 257 && GetNextControl(ActiveControl, true) == null)
+                        // && binds tighter than ||, so key-down always matches, and key-up only
+                        // when the active control is last in tab order.
+                        if ((int)msg.wParam == Win32.VK_TAB && msg.message == Win32.WM_KEYDOWN || (int)msg.wParam == Win32.VK_TAB && msg.message == Win32.WM_KEYUP && GetNextControl(ActiveControl, true) == null)
                         {
 
 
-                            // 0x10 is the Shift virtual key.
-                            int sh = Win32.GetKeyState(0x10);
+                            int sh = Win32.GetKeyState(Win32.VK_SHIFT);
                             if ((sh & SHIFTED) != 0)
                             {
                                 m_Shift = true;
@@ -248,29 +245,28 @@ namespace Sony.Utilities.VPM.SPMPanel
                                 if (m_Shift == false)
                                 {
 
-                                    // 0x28 is WM_NEXTDLGCTL: wParam 0 moves focus to the sheet's
+                                    // WM_NEXTDLGCTL with wParam 0 moves focus to the sheet's
                                     // next control, 1 to the previous. Sent only when
                                     // ProcessTabKey reported the page edge.
-                                    Win32.SendMessage(Win32.GetParent(this.m_Win32DlgHandle), 0x28, 0, 0);
+                                    Win32.SendMessage(Win32.GetParent(this.m_Win32DlgHandle), Win32.WM_NEXTDLGCTL, 0, 0);
 
                                 }
                                 else
                                 {
 
-                                    Win32.SendMessage(Win32.GetParent(this.m_Win32DlgHandle), 0x28, 1, 0);
+                                    Win32.SendMessage(Win32.GetParent(this.m_Win32DlgHandle), Win32.WM_NEXTDLGCTL, 1, 0);
                                 }
 
                             }
-                            // 3 tells the sheet the key message was handled.
-                            pResult = 3;
+                            pResult = (int)PSNRET.MESSAGEHANDLED;
 
                         }
                     }
                     catch (Exception)
                     {
                     }
-                    // 13 is the Return virtual key, handled on key-down only.
-                    if ((int)msg.wParam == (int)13 && msg.message == 256)
+                    // Return is handled on key-down only.
+                    if ((int)msg.wParam == Win32.VK_ENTER && msg.message == Win32.WM_KEYDOWN)
                     {
                         this.ProcessDialogKey(Keys.Return);
 
@@ -350,7 +346,7 @@ namespace Sony.Utilities.VPM.SPMPanel
         private Control getNextFocusedControl(System.Windows.Forms.Control parent, bool forward)
         {
 
-            Control ctl = new Control();
+            Control ctl;
 
             if (this.ActiveControl == null)
             {
@@ -412,12 +408,12 @@ namespace Sony.Utilities.VPM.SPMPanel
 
         protected override bool ProcessDialogKey(System.Windows.Forms.Keys keyData)
         {
-            // Only an exact ButtonEx matches. 0x201 is WM_LBUTTONDOWN at position zero;
+            // Only an exact ButtonEx matches. WM_LBUTTONDOWN is sent at position zero;
             // m_FocusFlag then makes the next KILLACTIVE keep the page active.
             if (this.ActiveControl != null && this.ActiveControl.GetType() == typeof(ButtonEx))
             {
                 m_FocusFlag = true;
-                Win32.SendMessage(this.ActiveControl.Handle, 0x201, 0, 0);
+                Win32.SendMessage(this.ActiveControl.Handle, Win32.WM_LBUTTONDOWN, 0, 0);
             }
             else
             {
@@ -470,10 +466,10 @@ namespace Sony.Utilities.VPM.SPMPanel
             for (int i = 0; i < size; i++)
             {
                 newData[index++] = (byte)str[i];
-                newData[index++] = Convert.ToByte(0);
+                newData[index++] = 0;
             }
-            newData[index++] = Convert.ToByte(0);
-            newData[index] = Convert.ToByte(0);
+            newData[index++] = 0;
+            newData[index] = 0;
             return newData;
         }
         

@@ -13,7 +13,7 @@ namespace Sony.Utilities.VPM.SPMPanel
         public const int WM_MOUSEHOVER = 0x02A1;
         public const int WM_MOUSELEAVE = 0x02A3;
 
-        public const int WM_LBUTTON = 0x0201;
+        public const int WM_LBUTTONDOWN = 0x0201;
         public const int WM_LBUTTONUP = 0x202;
         public const int WM_LBUTTONDBLCLK = 0x203;
         public const int WM_RBUTTONDOWN = 0x0204;
