@@ -219,26 +219,24 @@ namespace Sony.Utilities.VPM.SPMPanel
 
         public void PaintFlatDropDown(Control ctrl, Graphics g)
         {
-            Control c = ctrl;
-            Graphics gc = g;
             // The button area is DropDownButtonWidth wide and sits at the right edge of the
             // control.
-            Rectangle rect = new Rectangle((c.Width - DropDownButtonWidth), 0, DropDownButtonWidth, c.Height);
-            if (!(c.Focused) || !(c.Enabled))
+            Rectangle rect = new Rectangle((ctrl.Width - DropDownButtonWidth), 0, DropDownButtonWidth, ctrl.Height);
+            if (!(ctrl.Focused) || !(ctrl.Enabled))
             {
                 Int32 iBtnWidth = ComboBoxEx.GetComboDropDownWidth();
                 // Down-pointing arrow triangle centred in the native button width: ScaleY(3)
                 // pixels to each side of centre and ScaleY(3) tall. It uses the Y scale for both
                 // axes.
-                Point[] ptsDropBtnTram = new Point[3]{ new Point(rect.X + iBtnWidth / 2 - ScaleY(3), rect.Y + rect.Height / 2 - ScaleY(3) / 2), 
+                Point[] ptsDropBtnArrow = new Point[3]{ new Point(rect.X + iBtnWidth / 2 - ScaleY(3), rect.Y + rect.Height / 2 - ScaleY(3) / 2), 
 											  new Point( rect.X + iBtnWidth/ 2 + ScaleY(3),	rect.Y + rect.Height / 2 - ScaleY(3) / 2 ), 
 											  new Point(  rect.X  + iBtnWidth / 2, rect.Y + rect.Height / 2 - ScaleY(3) / 2 + ScaleY(3))
 											  };
 
-                gc.FillRectangle(Brushes.White, rect);
-                gc.DrawPolygon(Pens.Black, ptsDropBtnTram);
-                gc.FillPolygon(SystemBrushes.WindowFrame, ptsDropBtnTram);
-                this.PaintText(this, gc, true);
+                g.FillRectangle(Brushes.White, rect);
+                g.DrawPolygon(Pens.Black, ptsDropBtnArrow);
+                g.FillPolygon(SystemBrushes.WindowFrame, ptsDropBtnArrow);
+                this.PaintText(this, g, true);
             }
             else
             {
@@ -280,15 +278,15 @@ namespace Sony.Utilities.VPM.SPMPanel
                         Win32.SetTextColor(hdc, Win32.COLOR_WHITE);
                     }
                     Win32.SetBkMode(hdc, Win32.TRANSPARENT);
-                    Win32.RECT m_r = new Win32.RECT();
+                    Win32.RECT winRect = new Win32.RECT();
                     // A 2-pixel left inset keeps the text off the cell edge. DT_END_ELLIPSIS cuts
                     // long text with "..." on a single line.
-                    m_r.left = (Int32)rect.Left+2;
-                    m_r.right = (Int32)rect.Right;
-                    m_r.top = (Int32)rect.Top;
-                    m_r.bottom = (Int32)rect.Bottom;
+                    winRect.left = rect.Left+2;
+                    winRect.right = rect.Right;
+                    winRect.top = rect.Top;
+                    winRect.bottom = rect.Bottom;
 
-                    Win32.DrawText(hdc, strContent, strContent.Length, ref m_r, Win32.DrawTextFomatFlag.DT_SINGLELINE | Win32.DrawTextFomatFlag.DT_END_ELLIPSIS);
+                    Win32.DrawText(hdc, strContent, strContent.Length, ref winRect, Win32.DrawTextFomatFlag.DT_SINGLELINE | Win32.DrawTextFomatFlag.DT_END_ELLIPSIS);
 
                     Win32.SelectObject(hdc, hOldFont);
                     Win32.DeleteObject(hFont);
@@ -339,7 +337,7 @@ namespace Sony.Utilities.VPM.SPMPanel
             this.Invalidate();
             this.Focus();
         }
-        private void PaintText(Control ctrl, Graphics g, bool flag)
+        private void PaintText(Control ctrl, Graphics g, bool bPlain)
         {
 
 
@@ -358,7 +356,7 @@ namespace Sony.Utilities.VPM.SPMPanel
                 rect.Width-=1;
                 if (rect.Width > 0)
                 {
-                    if (flag)
+                    if (bPlain)
                     {
                         g.FillRectangle(Brushes.White, rect);
                         DrawStringEllipsis(content, g, this.Font, Brushes.Black, rect,true);

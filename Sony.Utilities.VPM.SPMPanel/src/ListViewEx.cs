@@ -82,15 +82,15 @@ namespace Sony.Utilities.VPM.SPMPanel
             /// </summary>
             public bool GetSelectedIndex(ref int acIndex, ref int dcIndex)
             {
-                bool bFlag = false;
+                bool result = false;
                 if (m_ComboBoxLst.Count == 2)
                 {
-                    bFlag = true;
+                    result = true;
                 }
 
                 acIndex = m_ComboBoxLst[0].SelectedIndex;
                 dcIndex = m_ComboBoxLst[1].SelectedIndex;
-                return bFlag;
+                return result;
             }
 
             /// <summary>
@@ -191,7 +191,7 @@ namespace Sony.Utilities.VPM.SPMPanel
                         {
                             // Header rectangles are in unscrolled coordinates, so the horizontal
                             // scroll position is added to the cursor before hit-testing.
-                            int x = Win32.GetScrollPos(ListviewEx.Handle, 0);
+                            int x = Win32.GetScrollPos(ListviewEx.Handle, Win32.SB_HORZ);
 
                             Point cursor = Cursor.Position;
                             Point p = new Point(cursor.X + x, Cursor.Position.Y);
@@ -212,8 +212,8 @@ namespace Sony.Utilities.VPM.SPMPanel
                                     // redraw on every mouse move inside the same column.
                                     if (column != iActiveItem)
                                     {
-                                        ListviewEx.m_bFlag = false;
-                                        ListviewEx.ListViewEx_DrawColumnHeaderBackColor(graphic, r, ListviewEx.m_bFlag);
+                                        ListviewEx.m_bNormalHeader = false;
+                                        ListviewEx.ListViewEx_DrawColumnHeaderBackColor(graphic, r, ListviewEx.m_bNormalHeader);
                                         ListviewEx.ListViewEx_DrawColumnHeaderText(graphic, r, column);
                                         idx = column;
                                     }
@@ -224,8 +224,8 @@ namespace Sony.Utilities.VPM.SPMPanel
                                     // once the cursor leaves it.
                                     if (column == iActiveItem)
                                     {
-                                        ListviewEx.m_bFlag = true;
-                                        ListviewEx.ListViewEx_DrawColumnHeaderBackColor(graphic, r, ListviewEx.m_bFlag);
+                                        ListviewEx.m_bNormalHeader = true;
+                                        ListviewEx.ListViewEx_DrawColumnHeaderBackColor(graphic, r, ListviewEx.m_bNormalHeader);
                                         ListviewEx.ListViewEx_DrawColumnHeaderText(graphic, r, column);
                                         iActiveItem = -1;
                                     }
@@ -254,8 +254,8 @@ namespace Sony.Utilities.VPM.SPMPanel
                             {
                                 Win32.SendMessage(m.HWnd, Win32.HDM_GETITEMRECT, column, ref rect);
                                 Rectangle r = new Rectangle(rect.left, rect.top, rect.right - rect.left, rect.bottom - rect.top);
-                                ListviewEx.m_bFlag = true;
-                                ListviewEx.ListViewEx_DrawColumnHeaderBackColor(graphic, r, ListviewEx.m_bFlag);
+                                ListviewEx.m_bNormalHeader = true;
+                                ListviewEx.ListViewEx_DrawColumnHeaderBackColor(graphic, r, ListviewEx.m_bNormalHeader);
                                 ListviewEx.ListViewEx_DrawColumnHeaderText(graphic, r, column);
                             }
 
@@ -582,7 +582,6 @@ namespace Sony.Utilities.VPM.SPMPanel
             rect.X -= OFFSET_FUNCITEM;
             rect.Width += OFFSET_FUNCITEM;
             rect.Y -= 1;
-            rect.Height = rect.Height;
             graphic.DrawRectangle(m_GridLinePen, rect);
 
             // A row whose top sits within the header height is scrolled under it, so its combo
@@ -597,7 +596,6 @@ namespace Sony.Utilities.VPM.SPMPanel
                     rect.Y = rect.Y + 1;
                     rect.X += 1;
                     rect.Width -= 2;
-                    rect.Height = rect.Height;
                     rect.Height -= 1;
                     combo.Bounds = rect;
                     combo.Visible = true;
@@ -704,27 +702,26 @@ namespace Sony.Utilities.VPM.SPMPanel
             // flat with a shaded underline.
             if (!RectangleToScreen(rc).Contains(cursor))
             {
-                m_bFlag = true;
-                ListViewEx_DrawColumnHeaderBackColor(g, rc, m_bFlag);
+                m_bNormalHeader = true;
+                ListViewEx_DrawColumnHeaderBackColor(g, rc, m_bNormalHeader);
             }
             else
             {
-                m_bFlag = false;
-                ListViewEx_DrawColumnHeaderBackColor(g, rc, m_bFlag);
+                m_bNormalHeader = false;
+                ListViewEx_DrawColumnHeaderBackColor(g, rc, m_bNormalHeader);
             }
 
             e.DrawText(TextFormatFlags.EndEllipsis | TextFormatFlags.VerticalCenter);
         }
 
-        private bool m_bFlag = new bool();
+        private bool m_bNormalHeader = false;
 
         /// <summary>
-        /// true paints the normal header style and false the hovered style; the parameter hides the
-        /// field of the same name.
+        /// true paints the normal header style and false the hovered style.
         /// </summary>
-        private void ListViewEx_DrawColumnHeaderBackColor(Graphics g, Rectangle rc, bool m_bFlag)
+        private void ListViewEx_DrawColumnHeaderBackColor(Graphics g, Rectangle rc, bool bNormal)
         {
-            if (m_bFlag)
+            if (bNormal)
             {
                 Brush hotbackbrush = new System.Drawing.SolidBrush(Color.FromArgb(235, 234, 219));
                 g.FillRectangle(hotbackbrush, rc);
@@ -749,7 +746,7 @@ namespace Sony.Utilities.VPM.SPMPanel
                 g.FillRectangle(Brushes.White, rc);
                 Pen uncheck1 = new Pen(Color.FromArgb(248, 169, 0), 3);
                 Pen uncheck2 = new Pen(Color.FromArgb(252, 194, 71), 3);
-                Pen uncheck3 = new Pen(Color.FromArgb(248, 179, OFFSET_FUNCITEM), 3);
+                Pen uncheck3 = new Pen(Color.FromArgb(248, 179, 31), 3);
                 g.DrawLine(uncheck1, rc.X, rc.Y + rc.Height - 3, rc.X + rc.Width, rc.Y + rc.Height - 3);
                 g.DrawLine(uncheck2, rc.X + 2, rc.Y + rc.Height - 2, rc.X + rc.Width - 2, rc.Y + rc.Height - 2);
                 g.DrawLine(uncheck3, rc.X + 3, rc.Y + rc.Height - 1, rc.X + rc.Width - 3, rc.Y + rc.Height - 1);
@@ -765,28 +762,28 @@ namespace Sony.Utilities.VPM.SPMPanel
         /// </summary>
         private void ListViewEx_DrawColumnHeaderText(Graphics g, Rectangle rc, int columnIndex)
         {
-            ColumnHeader m_TempColumn = new ColumnHeader();
+            ColumnHeader tempColumn = new ColumnHeader();
 
             switch (columnIndex)
             {
                 case 0:
-                    m_TempColumn.Text = ITEMS;
+                    tempColumn.Text = ITEMS;
                     break;
 
                 case 1:
-                    m_TempColumn.Text = PLUGGEDIN;
+                    tempColumn.Text = PLUGGEDIN;
                     break;
 
                 case 2:
-                    m_TempColumn.Text = RUNNINGONBATTERY;
+                    tempColumn.Text = RUNNINGONBATTERY;
                     break;
 
                 default:
-                    m_TempColumn.Text = string.Empty;
+                    tempColumn.Text = string.Empty;
                     break;
             }
 
-            DrawListViewColumnHeaderEventArgs eTmpHeader = new DrawListViewColumnHeaderEventArgs(g, rc, columnIndex, m_TempColumn, ListViewItemStates.Default, Control.DefaultForeColor, Control.DefaultBackColor, m_Font);
+            DrawListViewColumnHeaderEventArgs eTmpHeader = new DrawListViewColumnHeaderEventArgs(g, rc, columnIndex, tempColumn, ListViewItemStates.Default, Control.DefaultForeColor, Control.DefaultBackColor, m_Font);
             eTmpHeader.DrawText(System.Windows.Forms.TextFormatFlags.EndEllipsis | System.Windows.Forms.TextFormatFlags.VerticalCenter);
         }
 
