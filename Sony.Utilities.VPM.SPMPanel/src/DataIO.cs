@@ -11,7 +11,7 @@ namespace Sony.Utilities.VPM.SPMPanel
     internal class DataIO
     {
         
-        private bool m_bFlag = false;
+        private bool m_bInitialized = false;
         private ISPMDataManager m_DamModle;
         private Dictionary<Int32, FunctionInfo> m_FuncInfoLst = new Dictionary<Int32, FunctionInfo>();
         private Dictionary<Int32, FuncParamIndex> m_FuncParamLst = new Dictionary<Int32, FuncParamIndex>();
@@ -45,11 +45,11 @@ namespace Sony.Utilities.VPM.SPMPanel
                 m_DamModle.GetParameter(ref guid, m_FuncParamLst);
                 arrFunID = new Int32[m_FuncParamLst.Count];
                 m_FuncParamLst.Keys.CopyTo(arrFunID, 0);
-                m_bFlag = true;
+                m_bInitialized = true;
             }
             else
             {
-                m_bFlag = false;
+                m_bInitialized = false;
             }
             return arrFunID;
         }
@@ -71,7 +71,7 @@ namespace Sony.Utilities.VPM.SPMPanel
         /// </summary>
         public void ReadScheme(ref Guid schemeGuid)
         {
-            if (m_bFlag)
+            if (m_bInitialized)
             {
                 m_DamModle.GetParameter(ref schemeGuid, m_FuncParamLst);
             }
@@ -83,7 +83,7 @@ namespace Sony.Utilities.VPM.SPMPanel
         /// </summary>
         public void WriteScheme(ref Guid schemeGuid)
         {
-            if (m_bFlag)
+            if (m_bInitialized)
             {
                 m_DamModle.SetParameter(ref schemeGuid, m_FuncParamLst);
             }

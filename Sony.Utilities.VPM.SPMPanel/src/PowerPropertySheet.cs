@@ -13,7 +13,6 @@ namespace Sony.Utilities.VPM.SPMPanel
     {
         private const string WND_CLASS_COMBO_BOX = "ComboBox";
         private const uint WM_CHECK_STATUS = 0x464;
-        private const uint WM_GETDLGBOX = 0x482;
         /// <summary>
         /// Standard property sheet message that enables the Apply button.
         /// </summary>
@@ -543,10 +542,10 @@ namespace Sony.Utilities.VPM.SPMPanel
                 ListViewEx.ListViewFuncItem funcItem = cmbBox.Tag as ListViewEx.ListViewFuncItem;
 
                 if (funcItem != null) {
-                    int paramIndex = 0;
-                    int valueIndex = 0;
-                    if (funcItem.GetSelectedIndex(ref paramIndex, ref valueIndex)) {
-                        this.m_DataIO.SetFuncParamIndex(funcItem.FuncId, paramIndex, valueIndex);
+                    int acIndex = 0;
+                    int dcIndex = 0;
+                    if (funcItem.GetSelectedIndex(ref acIndex, ref dcIndex)) {
+                        this.m_DataIO.SetFuncParamIndex(funcItem.FuncId, acIndex, dcIndex);
                     }
                 }
 
@@ -694,12 +693,12 @@ namespace Sony.Utilities.VPM.SPMPanel
             try
             {
                 int pos = strName.IndexOf("[");
-                bool NoSpace = false;
-                // NoSpace is true only when the name has a '[' and ends with ']' once NUL
+                bool hasBracketSuffix = false;
+                // hasBracketSuffix is true only when the name has a '[' and ends with ']' once NUL
                 // characters are trimmed.
                 if (strName.Trim(new char[] { '\0' }).EndsWith("]") && pos >= 0)
                 {
-                    NoSpace = true;
+                    hasBracketSuffix = true;
                 }
                 Guid EnumPowerGuid = Guid.Empty;
                 string strDescription = string.Empty;
@@ -739,7 +738,7 @@ namespace Sony.Utilities.VPM.SPMPanel
                                     schemeGuid = EnumPowerGuid;
                                     break;
                                 }                                
-                                if (NoSpace)
+                                if (hasBracketSuffix)
                                 {
                                     // This handles names written as "name [suffix]". The last '['
                                     // is taken, and one character before it (the separating space)
@@ -788,7 +787,7 @@ namespace Sony.Utilities.VPM.SPMPanel
             if (isSuccessfull) {
                 // The dialog handle comes from the parent window. A zero result is treated as the
                 // dialog having been destroyed.
-                hWndForm = Win32.SendMessage(hWndParent, WM_GETDLGBOX, 0, 0);
+                hWndForm = Win32.SendMessage(hWndParent, Win32.PSM_INDEXTOHWND, 0, 0);
             }
 
             //Check whether the dialog box is destroyed.
@@ -873,21 +872,21 @@ namespace Sony.Utilities.VPM.SPMPanel
         {
             try
             {
-                DialogResult m_DialogResult;
+                DialogResult dialogResult;
                 string message = this.m_StringTable.GetString("IDS_RESET_CONFIRM");
                 string title = this.m_StringTable.GetString("IDS_RESETMESSAGEBOX_TITLE");
-                m_DialogResult = MessageBox.Show(message, title, MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation);
-                if (DialogResult.OK == m_DialogResult)
+                dialogResult = MessageBox.Show(message, title, MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation);
+                if (DialogResult.OK == dialogResult)
                 {
 					// The data manager is loaded by reflection from SPMDamPath. Reset runs only
 					// after the user confirms with OK.
-					object m_DataMgtObj      = Activator.CreateInstanceFrom(CommonPath.SPMDamPath,
+					object dataMgtObj        = Activator.CreateInstanceFrom(CommonPath.SPMDamPath,
 					                                      "Sony.Utilities.VPM.SPMDam.DataManager").Unwrap();
-                    ISPMDataManager m_SPMDM  = m_DataMgtObj as ISPMDataManager;
+                    ISPMDataManager dataManager = dataMgtObj as ISPMDataManager;
                     
                     try
                     {
-                        m_SPMDM.ResetDefault();
+                        dataManager.ResetDefault();
 
                         IntPtr hWnd = IntPtr.Zero;
                         hWnd = Win32.FindWindow(null, "Sony Power Management");
