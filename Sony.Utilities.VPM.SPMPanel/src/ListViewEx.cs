@@ -167,8 +167,6 @@ namespace Sony.Utilities.VPM.SPMPanel
         /// </summary>
         internal class HeaderControl : NativeWindow
         {
-            private const int WM_LBUTTONDBLCLK = 0x0203;
-
             /// <summary>
             /// Column currently painted as hot, or -1 when none.
             /// </summary>
@@ -266,7 +264,7 @@ namespace Sony.Utilities.VPM.SPMPanel
 
                     // Double-clicks are swallowed and not passed on, so the header never runs its
                     // default double-click handling.
-                    case WM_LBUTTONDBLCLK:
+                    case Win32.WM_LBUTTONDBLCLK:
                         {
                             break;
                         }

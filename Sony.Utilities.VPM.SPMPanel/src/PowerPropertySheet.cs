@@ -17,8 +17,6 @@ namespace Sony.Utilities.VPM.SPMPanel
         /// Standard property sheet message that enables the Apply button.
         /// </summary>
         private const uint PSM_CHANGED = 0x468;
-        private const int SB_TOP = 6;
-        private const int BK_MODE_TRANSPARENT = 1;
 
         #region Private Member
 
@@ -447,7 +445,7 @@ namespace Sony.Utilities.VPM.SPMPanel
             IntPtr hfontold = Win32.SelectObject(hdc, hfont);
 
             // Transparent mode lets the control's own background show behind the text.
-            Win32.SetBkMode(hdc, BK_MODE_TRANSPARENT);
+            Win32.SetBkMode(hdc, Win32.TRANSPARENT);
 
             Win32.RECT stc_Rect = new Win32.RECT();
             stc_Rect.left = rect.Left;
@@ -476,7 +474,7 @@ namespace Sony.Utilities.VPM.SPMPanel
             IntPtr hfont    = m_Font.ToHfont();
             IntPtr hfontold = Win32.SelectObject(handle, hfont);
 
-            Win32.SetBkMode(handle, BK_MODE_TRANSPARENT);
+            Win32.SetBkMode(handle, Win32.TRANSPARENT);
 
             Win32.RECT stcRect = new Win32.RECT();
             // Text is inset 5 px from the left edge inside the frame drawn in
@@ -903,7 +901,7 @@ namespace Sony.Utilities.VPM.SPMPanel
                         UpdateUI();
                         // Posted rather than sent, so the list scrolls to the top after this
                         // handler returns.
-                        Win32.PostMessage(this.ListView_PowerLst.Handle, (uint)WINMSG.WM_VSCROLL, SB_TOP, 0);
+                        Win32.PostMessage(this.ListView_PowerLst.Handle, (uint)WINMSG.WM_VSCROLL, Win32.SB_TOP, 0);
                     }
                     catch (Exception) {
                     }
